@@ -1,0 +1,12 @@
+namespace JalroTra
+{
+    public static class Haptic
+    {
+        public enum ImpactFeedback
+        {
+            Light,
+            Medium,
+            Heavy
+        }
+    }
+}
