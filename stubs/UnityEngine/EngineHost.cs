@@ -138,11 +138,12 @@ namespace UnityEngine
                 if (time < due - 1e-5) continue;
                 pendingDestroys.RemoveAt(i--);
                 if (obj.IsDestroyed) continue;
+                // Reference checks only from here: a destroyed object already compares equal to null.
                 var go = obj as GameObject;
-                var dying = go != null ? go.GetComponentsInChildren<MonoBehaviour>(true) : new[] { obj as MonoBehaviour };
-                if (go != null) go.MarkDestroyed(); else obj.destroyedSelf = true;
-                foreach (var mb in dying.Where(m => m != null && m.awoken)) Invoke(mb, "OnDestroy");
-                if (go != null)
+                var dying = go is null ? new[] { obj as MonoBehaviour } : go.GetComponentsInChildren<MonoBehaviour>(true);
+                if (go is null) obj.destroyedSelf = true; else go.MarkDestroyed();
+                foreach (var mb in dying.Where(m => m is not null && m.awoken)) Invoke(mb, "OnDestroy");
+                if (go is not null)
                 {
                     go.transform.Reparent(null, false);
                     objects.RemoveAll(o => o.IsDestroyed);
