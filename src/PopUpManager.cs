@@ -332,9 +332,7 @@ public class PopUpManager : MonoBehaviour
     public void HideRateUsPopUp()
     {
         Debug.Log("PopUpManager_HideRateUsPopUp===============");
-        // This clears the main popup flag, not the rate flag, so isRateUsPopupShown stays true
-        // after closing and Escape keeps calling this hide.
-        isPopupShown = false;
+        isRateUsPopupShown = false;
         rateUsPopup.DOScale(Vector3.one * popUpInitialScale, popupTransitionDuration).SetEase(popupHideEase);
         popupPanel.DOFade(0, popupTransitionDuration).SetEase(popupHideEase).OnComplete(delegate
         {

@@ -56,12 +56,12 @@ public class ProgressManager : MonoBehaviour
         if (DateTime.TryParse(lastDayPlayed, out lastDayPlayedDate))
         {
             var diff = now - lastDayPlayedDate;
-            // A streak continues only 24 to under 48 hours after the last recorded day; sooner
-            // keeps nothing, later resets to 1.
+            // A streak continues 24 to under 48 hours after the last recorded day; sooner leaves it
+            // as it is, and 48 hours or more resets it to 1.
             if (diff.TotalHours >= 24 && diff.TotalHours < 48)
                 PlayerPrefs.SetInt(numberOfDaysPlayedInARowPlayerPref,
                     PlayerPrefs.GetInt(numberOfDaysPlayedInARowPlayerPref, 1) + 1);
-            else
+            else if (diff.TotalHours >= 48)
                 PlayerPrefs.SetInt(numberOfDaysPlayedInARowPlayerPref, 1);
 
             // The stored time moves on only once a full 24 hours have passed, so several launches

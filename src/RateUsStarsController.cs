@@ -34,6 +34,18 @@ public class RateUsStarsController : MonoBehaviour,  IDragHandler, IPointerDownH
 
     private void StarClick()
     {
+        // The pointer picks the star cell it is on; that star and every star before it are shown.
+        for (var i = 0; i < stars.Length; i++)
+        {
+            var cell = (RectTransform)transform.GetChild(i);
+            if (Mathf.Abs(Input.mousePosition.x - cell.position.x) > cell.rect.width / 2 ||
+                Mathf.Abs(Input.mousePosition.y - cell.position.y) > cell.rect.height / 2)
+                continue;
+
+            chosenRate = i + 1;
+            for (var j = 0; j < stars.Length; j++)
+                stars[j].gameObject.SetActive(j <= i);
+        }
     }
 
     public void OnOkButton()

@@ -303,7 +303,7 @@ namespace UnityEngine
         {
             for (var t = from.GetType(); t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized) f.SetValue(to, Remap(f.GetValue(from), map));
+                    if ((f.Attributes & FieldAttributes.NotSerialized) == 0) f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
         private static object Remap(object value, Dictionary<Object, Object> map)
