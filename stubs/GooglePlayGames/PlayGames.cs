@@ -22,7 +22,7 @@ namespace GooglePlayGames
         /// <summary>Set by a test to make sign-in fail.</summary>
         public static bool RefuseSignIn;
         /// <summary>Each board's best reported score.</summary>
-        public static readonly Dictionary<string, long> Boards = new Dictionary<string, long>();
+        private static readonly Dictionary<string, long> Boards = new Dictionary<string, long>();
         public static PlayGamesPlatform Instance { get; private set; }
 
         public static void InitializeInstance(BasicApi.PlayGamesClientConfiguration configuration) => Instance = new PlayGamesPlatform();

@@ -249,7 +249,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => EngineHost.Print(message?.ToString());
+        public static void Log(object message) => EngineHost.Print(message?.ToString() ?? "Null");
         public static void LogWarning(object message) => EngineHost.Print("[Warning] " + message);
         public static void LogError(object message) => EngineHost.Print("[Error] " + message);
     }

@@ -38,7 +38,7 @@ namespace UnityEngine
         }
         private static GameObject SourceOf(Object o) => o as GameObject ?? ((Component)o).gameObject;
         private static T Counterpart<T>(T original, GameObject clone) where T : Object =>
-            original is GameObject ? (T)(Object)clone : (T)(Object)clone.components[((Component)(Object)original).gameObject.components.IndexOf((Component)(Object)original)];
+            (T)(original is Component c ? clone.components[c.gameObject.components.IndexOf(c)] : (Object)clone);
 
         /// <summary>Done at the end of the frame, or after t seconds of scaled time.</summary>
         public static void Destroy(Object obj, float t = 0f)

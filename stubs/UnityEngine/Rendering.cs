@@ -72,7 +72,6 @@ namespace UnityEngine
         public Color GetColor(int id) => Get<Color>(id);
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetVector(int id, Vector4 value) => properties[id] = value;
-        public Vector4 GetVector(int id) => Get<Vector4>(id);
         public void SetTexture(string name, Texture value) => properties[Shader.PropertyToID(name)] = value;
     }
 
