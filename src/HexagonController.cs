@@ -626,7 +626,9 @@ public class HexagonController : MonoBehaviour
 
     private void RunSlowMo()
     {
-        float initialTimeScale = Time.timeScale;
+        // Slow motion always returns to the game's normal timescale, also when a portal is taken
+        // while an earlier slow motion still runs.
+        float initialTimeScale = 1f;
         // This is a global DOTween setting that makes every later tween ignore Time.timeScale.
         // Without it, the slow-motion tween below would be slowed by the timescale it lowers.
         DOTween.defaultTimeScaleIndependent = true;
@@ -638,8 +640,8 @@ public class HexagonController : MonoBehaviour
         DOSetter<float> setter = (timeT) =>
         {
             // The curve maps tween progress from 0 to 1 onto the lerp factor. A curve value of 1
-            // gives slowMotionTimescale, and 0 gives the timescale in effect when slow motion
-            // started. The timescale stays wherever the curve ends.
+            // gives slowMotionTimescale, and 0 gives the normal timescale, 1. The timescale stays
+            // wherever the curve ends.
             Time.timeScale = Mathf.Lerp(initialTimeScale, slowMotionTimescale,
                 slowMotionCurve.Evaluate(timeT));
         };

@@ -171,6 +171,21 @@ public class PlayJobsTest : GameTest
     }
 
     [Fact]
+    public void SecondPortalDuringSlowMotion_StillReturnsToNormalTime()
+    {
+        PlayFrom(1, 4);
+        UseNextPortal();
+        Do("wait 0.8");
+        Assert.True(Time.timeScale < 0.5f);
+        UseNextPortal();
+        Do("wait 0.8");
+        Assert.True(Time.timeScale < 0.5f);
+
+        Do("wait 4");
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void FivePortals_GivePerfectStateWithLookIndicatorFiveAPortalAndCooldown()
     {
         // Level 5 with seed 4 gives six portals close together; each slow motion ends before the next portal.
