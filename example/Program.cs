@@ -1,5 +1,6 @@
 // The start: does the engine host's part. Builds the scene, runs its first frame, then reads one command a line.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -48,7 +49,7 @@ public static class Program
                 return Press(scene, words[1]);
             case "move":
                 scene.Hexagon.transform.position = new Vector3(F(1), F(2), 0);
-                if (words.Length > 4) scene.Hexagon.GetComponent<Rigidbody2D>().velocity = new Vector2(F(3), F(4));
+                scene.Hexagon.GetComponent<Rigidbody2D>().velocity = words.Length > 4 ? new Vector2(F(3), F(4)) : Vector2.zero;
                 EngineHost.Frame(FrameLength);
                 return $"ball at {scene.Hexagon.transform.position}";
             case "back":
@@ -77,6 +78,13 @@ public static class Program
         var target = all.FirstOrDefault(g => g.name == name && g.activeInHierarchy) ?? all.FirstOrDefault(g => g.name == name);
         if (target == null) return $"no object named {name}";
         if (!target.activeInHierarchy) return $"{name} is not active";
+        // The event system's rules: a group that blocks no raycasts or is not interactable takes no
+        // press, and an Image drawn above the object's centre takes the press instead.
+        if (Groups(target.transform).Any(g => !g.blocksRaycasts || !g.interactable)) return $"{name} takes no input now";
+        var own = target.GetComponentsInChildren<Transform>(true);
+        var cover = all.Skip(all.IndexOf(target) + 1).LastOrDefault(g => g.activeInHierarchy && g.GetComponent<Image>() != null
+            && !own.Contains(g.transform) && Groups(g.transform).All(c => c.blocksRaycasts) && Holds((RectTransform)g.transform, target.transform.position));
+        if (cover != null) return $"{name} is covered by {cover.name}";
         EngineHost.MoveMouse(target.transform.position);
         var button = target.GetComponent<Button>();
         if (button != null)
@@ -104,6 +112,16 @@ public static class Program
         return $"pressed {name}";
     }
 
+    private static IEnumerable<CanvasGroup> Groups(Transform t)
+    {
+        for (; t != null; t = t.parent)
+            if (t.GetComponent<CanvasGroup>() is CanvasGroup group) yield return group;
+    }
+
+    private static bool Holds(RectTransform rect, Vector3 point) =>
+        Math.Abs(point.x - rect.position.x) <= rect.sizeDelta.x * rect.lossyScale.x / 2 &&
+        Math.Abs(point.y - rect.position.y) <= rect.sizeDelta.y * rect.lossyScale.y / 2;
+
     private static string Show(Scene scene)
     {
         var ball = scene.Hexagon.transform.position;
@@ -111,7 +129,7 @@ public static class Program
         var blocks = scene.TowerParts.GetComponentsInChildren<Collider2D>()
             .Where(c => c.CompareTag("Destroyable") || c.CompareTag("Portal") || c.CompareTag("Finish"))
             .Select(c => $"{c.tag.ToLowerInvariant()} {c.transform.position}");
-        return $"score {scene.Hexagon.Score} | best {PlayerPrefs.GetInt("HighScore")} | level {scene.Levels.LevelNumber} | progress {scene.ProgressBar.value:0.##}\n" +
+        return $"score {scene.Hexagon.Score} | label {scene.ScoreText.text} | best {PlayerPrefs.GetInt("HighScore")} | level {scene.Levels.LevelNumber} | progress {scene.ProgressBar.value:0.##}\n" +
                $"open: {string.Join(", ", open)}\n" +
                $"ball {ball} | camera {scene.Camera.transform.position} | time scale {Time.timeScale:0.##}\n" +
                $"tower: {string.Join("; ", blocks)}";

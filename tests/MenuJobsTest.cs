@@ -146,6 +146,7 @@ public class MenuButtonJobsTest : MenuGameTest
         Assert.Equal("ForegroundWrapper", music.parent.name);
         Assert.Equal(200f, music.position.y - Find("SettingsBundle").transform.position.y, 1);
         Assert.True(Scene.Panels["settings"].activeSelf);
+        Assert.Equal("SettingsBtn is covered by BackgroundFader", Do("press SettingsBtn"));
 
         Do("press AudioBtn");
         Do("press MusicBtn");
@@ -160,6 +161,8 @@ public class MenuButtonJobsTest : MenuGameTest
         Do("wait 1");
         Assert.Equal("SettingsBundle", music.parent.name);
         Assert.False(Scene.Panels["settings"].activeSelf);
+        Do("press AudioBtn");
+        Assert.Equal(0, PlayerPrefs.GetInt("AudioOn", 1));
     }
 
     [Fact]

@@ -75,6 +75,9 @@ public class PlayJobsTest : GameTest
         PlayerPrefs.SetInt("TryCount", 1);
         Relaunch();
         Do("press PlayButton");
+        var parts = Parts;
+        Do("press PlayButton");
+        Assert.Equal(parts, Parts);
         Assert.Empty(Scene.TowerParts.GetComponentsInChildren<TutorialPart>());
         Assert.Equal(new[] { -1f, -3f, -5f }, Parts.Take(3).Select(p => p.transform.position.y));
         Assert.True(Tagged("Destroyable").Length > 6);
@@ -114,7 +117,7 @@ public class PlayJobsTest : GameTest
 
         Assert.True(block == null);
         Assert.Equal(1, Scene.Hexagon.Score);
-        Assert.Equal("11", GameObject.Find("BestValuePlay").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("11", Scene.ScoreText.text);
         Assert.NotEqual(Color.white, Scene.ScoreText.color);
         Assert.True(Scene.ScoreText.transform.localScale.x > 1);
         Assert.True(Printed("[Audio] hit 1"));
@@ -339,12 +342,14 @@ public class PlayJobsTest : GameTest
         Assert.False(Printed("[MoPub] ShowInterstitialAd"));
 
         Do("press ReplayBtn");
+        Do("wait 1");
         StartPlaying();
         Do("wait 10");
         GameOver();
         Assert.Equal(1, CountPrinted("[MoPub] ShowInterstitialAd test-interstitial"));
 
         Do("press ReplayBtn");
+        Do("wait 1");
         StartPlaying();
         Do("wait 10");
         ReachFinish();

@@ -7,7 +7,7 @@ using Xunit;
 public class RulesTest : GameTest
 {
     // Skins as Scene.cs sets them up: 0 always open, 1 TimesPlayed >= 20 or 3 videos,
-    // 2 Score >= 50 (no videos), 3 Score == 66.
+    // 2 Score >= 50 or 2 videos, 3 Score == 66 or 2 videos.
     [Theory]
     [InlineData(2, 49, false)]
     [InlineData(2, 50, true)]
@@ -29,6 +29,7 @@ public class RulesTest : GameTest
     [InlineData(2, 3, false)]
     public void Skin_UnlocksByVideosRegardlessOfStatistic_UnlessVideosAreMinusOne(int skin, int videos, bool unlocked)
     {
+        Scene.Skins.skins[2].numberOfVideoAdsToUnlock = -1;
         PlayerPrefs.SetInt(nameof(UnlockConditions.TimesPlayed), 0);
         PlayerPrefs.SetInt(nameof(UnlockConditions.Score), 0);
         for (int i = 0; i < videos; i++) Scene.Skins.RecordVideoAdWatched(skin);
@@ -189,7 +190,7 @@ public class RulesTest : GameTest
         NotificationManager.FireEvent("OnLevelComplete", 1);
 
         Assert.Equal(best, PlayerPrefs.GetInt("HighScore"));
-        Assert.Equal(best.ToString(), GameObject.Find("BestValuePlay").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(best.ToString(), Scene.ScoreText.text);
         Assert.True(Printed($"[PlayGames] ReportScore {best} "));
     }
 
@@ -222,7 +223,7 @@ public class RulesTest : GameTest
         NotificationManager.FireEvent("OnScoreChange", 20);
         Do("wait 0.5");
 
-        Assert.Equal("160", GameObject.Find("BestValuePlay").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("160", Scene.ScoreText.text);
         Assert.Equal(140, PlayerPrefs.GetInt("HighScore"));
         Assert.Equal(0, iOSReviewRequest.Count);
         Assert.False(Printed("[PlayGames] ReportScore 160"));
