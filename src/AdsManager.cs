@@ -209,6 +209,10 @@ public partial class AdsManager : MonoBehaviour
         if (rewardedVideoLoaded)
         {
             MoPubAndroid.ShowRewardedVideo(RewardedAdUnit, null);
+
+            // Cleared before requesting a new video, so a second request cannot show the same one.
+            // OnRewardedVideoLoaded sets it again.
+            rewardedVideoLoaded = false;
             
             ReloadRewardedVideoAd();
         }
