@@ -7,6 +7,7 @@ using DG.Tweening;
 public class FinishBlock : MonoBehaviour
 {
     SpriteRenderer nextText;
+    bool levelComplete;
 
     void Awake()
     {
@@ -25,13 +26,16 @@ public class FinishBlock : MonoBehaviour
         nextText.DOFade(1, 0.5f);
         gameObject.layer = LayerMask.NameToLayer("Destroyable");
         gameObject.tag = "Destroyable";
+        levelComplete = true;
     }
 
     void OnDestroy()
     {
         NotificationManager.Unsubscribe(this, "OnLevelComplete");
 
-        // Removing this block triggers OnNextButton.
-        NotificationManager.FireEvent("OnNextButton", null);
+        // Removing this block after its level was completed triggers OnNextButton; a cleanup before
+        // that, as on a replay, does not.
+        if (levelComplete)
+            NotificationManager.FireEvent("OnNextButton", null);
     }
 }
