@@ -13,6 +13,7 @@ public class PortalController : MonoBehaviour
 
     private int fillAmountMatProp;
     private int particleTintColorMatProp;
+    private bool timerStarted;
 
     private void Awake()
     {
@@ -22,9 +23,11 @@ public class PortalController : MonoBehaviour
 
     public void StartTimer(float duration)
     {
-        if (persistent)
+        // A portal counts down once; entering the activator again starts no second timer.
+        if (persistent || timerStarted)
             return;
 
+        timerStarted = true;
         StartCoroutine(RunTimer(duration));
     }
 
