@@ -33,12 +33,17 @@ public class ProgressManager : MonoBehaviour
 
     private string nThDayPlayed = Enum.GetName(typeof(UnlockConditions), UnlockConditions.N_thDayPlayed);
 
+    private void Awake()
+    {
+        // Subscribed in Awake, so the skins SkinManager unlocks while it awakes are counted too.
+        NotificationManager.Subscribe(this, "OnSkinUnlocked");
+    }
+
     private void Start()
     {
         // Handlers are found by these method names, so renaming a handler breaks the subscription.
         NotificationManager.Subscribe(this, "OnGameOver");
         NotificationManager.Subscribe(this, "OnNewHighScore");
-        NotificationManager.Subscribe(this, "OnSkinUnlocked");
 
         // Day counters must be updated before lock checks so day-based skins unlock at launch.
         HandleDateTimeProgress();

@@ -35,8 +35,9 @@ public class SkinManager : MonoBehaviour
         // Skin 0 is unlocked on every launch so a default skin always exists.
         PlayerPrefs.SetInt(string.Format(SKIN_NAME_FORMAT, 0), 1);
 
-        Init();
+        // Subscribed before Init, whose lock check may already unlock a skin.
         NotificationManager.Subscribe(this, "OnSkinUnlocked");
+        Init();
     }
 
     private void Start()
