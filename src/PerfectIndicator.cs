@@ -69,9 +69,6 @@ public class PerfectIndicator : MonoBehaviour
     {
         // Percent is held to 0..1 so the bar never grows past maxIndicatorWidth.
         percent = Mathf.Clamp01(percent);
-        // The current Y scale is captured before the tween so the vertical curve multiplies a
-        // fixed base each frame.
-        float scaleY = leftPart.transform.localScale.y;
 
         float f = 0;
 
@@ -84,6 +81,10 @@ public class PerfectIndicator : MonoBehaviour
 
         leftPart.transform.DOKill(true);
         rightPart.transform.DOKill(true);
+
+        // The Y scale is captured once the earlier tweens are completed, not mid-curve, so the
+        // vertical curve multiplies a fixed base each frame.
+        float scaleY = leftPart.transform.localScale.y;
 
         // Tweens a local from 0 to 1 only as a curve position; both parts read the same curve
         // value so they stay mirrored.
