@@ -640,10 +640,11 @@ public class UIManager : MonoBehaviour
 	{
 		Debug.Log("UIManager_OnGameOver==============");
 
-		AndroidJavaObject currentActivity = 
-			new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-
-		currentActivity.Call("ShowInters");
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		{
+			currentActivity.Call("ShowInters");
+		}
 
 		scoreText.DOColor(Color.white, 1);
 
@@ -1232,9 +1233,10 @@ public class UIManager : MonoBehaviour
 
 	public void ShowBannerMethod()
 	{
-		AndroidJavaObject currentActivity =
-			new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-
-		currentActivity.Call("ShowBanner");
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		{
+			currentActivity.Call("ShowBanner");
+		}
 	}
 }

@@ -261,7 +261,7 @@ namespace UnityEngine
     }
 
     /// <summary>Stand-in for the Java bridge: the only class is UnityPlayer, whose currentActivity is the game's Android activity.</summary>
-    public class AndroidJavaClass
+    public class AndroidJavaClass : AndroidJavaObject
     {
         private readonly string className;
         public AndroidJavaClass(string className) { this.className = className; }
@@ -270,8 +270,11 @@ namespace UnityEngine
     }
 
     /// <summary>The game's Android activity: each call is printed as "[Android] Name(args)".</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
+        /// <summary>Holds no native reference here, so there is nothing to release.</summary>
+        public void Dispose() { }
+
         public void Call(string methodName, params object[] args) =>
             EngineHost.Print($"[Android] {methodName}({string.Join(", ", args)})");
     }
