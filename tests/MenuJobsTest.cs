@@ -80,8 +80,9 @@ public class MenuSkinJobsTest : MenuGameTest
         Assert.Equal(0, PlayerPrefs.GetInt("Skin_1"));
 
         Scene.Ads.ShowRewardedVideoAd(1);
+        Scene.Ads.ShowRewardedVideoAd(1); // before the next video has loaded: nothing to show
         Do("wait 1");
-        Assert.True(Printed("[MoPub] ShowRewardedVideo"));
+        Assert.Equal(1, CountPrinted("[MoPub] ShowRewardedVideo"));
         Assert.Equal(1, PlayerPrefs.GetInt("Skin_1"));
         Assert.False(Scene.Panels["popup"].activeSelf);
         Assert.Equal(1f, Find("SkinFace", Find("SkinCell1")).GetComponent<Image>().fillAmount);
@@ -96,14 +97,19 @@ public class MenuSkinJobsTest : MenuGameTest
         PlayerPrefs.SetInt("TimesPlayed", 19);
         Relaunch();
         Do("wait 0.5");
+        // Skin 9 (five skins unlocked) opens while SkinManager awakes, before the day-based 4 and 5.
         var mini = Find("MiniPopupSkinImage").GetComponent<Image>();
-        Assert.Same(Skin(4).previewSprite, mini.sprite);
+        Assert.Same(Skin(9).previewSprite, mini.sprite);
         Assert.Equal(0f, ((RectTransform)Find("MiniPopup").transform).anchoredPosition.x, 1);
         Do("wait 2.5");
+        Assert.Same(Skin(4).previewSprite, mini.sprite);
+        Do("wait 2.5");
         Assert.Same(Skin(5).previewSprite, mini.sprite);
-        Assert.Equal((1, 1), (PlayerPrefs.GetInt("Skin_4"), PlayerPrefs.GetInt("Skin_5")));
-        Assert.True(Find("New", Find("SkinCell4")).activeSelf && Find("New", Find("SkinCell5")).activeSelf);
+        Assert.Equal((1, 1, 1), (PlayerPrefs.GetInt("Skin_9"), PlayerPrefs.GetInt("Skin_4"), PlayerPrefs.GetInt("Skin_5")));
+        Assert.True(new[] { 9, 4, 5 }.All(i => Find("New", Find("SkinCell" + i)).activeSelf));
         Assert.True(Find("NewSkinDot").activeSelf);
+        Assert.Equal(3, CountPrinted("UIManager_OnSkinUnlocked"));
+        Assert.Equal(10, PlayerPrefs.GetInt("SkinsUnlocked"));
         Assert.Equal(1, CountPrinted("[iOSReviewRequest] Request"));
 
         StartPlaying();

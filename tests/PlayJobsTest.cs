@@ -273,9 +273,13 @@ public class PlayJobsTest : GameTest
     {
         PlayFrom(1);
         Tap(TopBlock.transform.position);
+        for (int i = 0; i < 100 && Finish == null; i++) StepDown();
         GameOver();
+        int plays = CountPrinted("UIManager_Play=");
         Do("press ReplayBtn");
         Do("wait 1");
+        Assert.Equal(plays + 1, CountPrinted("UIManager_Play="));
+        Assert.False(Printed("UIManager_OnNextButton"));
         Assert.False(Scene.Panels["gameover"].activeSelf);
         Assert.True(Scene.Panels["menu"].activeSelf);
         Assert.Equal(0, Scene.TowerParts.childCount);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -76,10 +77,7 @@ public class RulesTest : GameTest
     {
         StartPlaying();
         NotificationManager.FireEvent("OnScoreChange", score);
-        var tower = Tagged("Portal").First().gameObject;
-        var at = new Vector3(-6, Scene.Camera.transform.position.y, 0);
-        var portal = Object.Instantiate(tower, at, Quaternion.identity, Scene.TowerParts);
-        portal.transform.localScale = Vector3.one;
+        var portal = NewPortalInActivator();
         var collider = portal.GetComponent<Collider2D>();
         Assert.True(collider.enabled);
 
@@ -90,6 +88,32 @@ public class RulesTest : GameTest
         Assert.True(portal != null);
         Do("wait 0.6");
         Assert.True(portal == null);
+    }
+
+    [Fact]
+    public void Portal_LeavingAndReenteringActivator_KeepsItsOneCountdown()
+    {
+        StartPlaying();
+        var portal = NewPortalInActivator();
+        var at = portal.transform.position;
+        Do("wait 1");
+        portal.transform.position = at + new Vector3(-30, 0, 0);
+        Do("wait 0.02");
+        portal.transform.position = at;
+        Do("wait 5.25");
+
+        Assert.False(portal.GetComponent<Collider2D>().enabled);
+        Assert.Equal(1f, portal.GetComponent<Renderer>().material.GetFloat("_FillAmount"));
+        Assert.Equal(0f, portal.GetComponentsInChildren<SpriteRenderer>()[1].color.a);
+    }
+
+    /// <summary>A new portal from the tower's prefab, put inside the PortalActivator at the view's left.</summary>
+    private GameObject NewPortalInActivator()
+    {
+        var prefab = (GameObject)typeof(HexagonController).GetField("portalPrefab", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Scene.Hexagon);
+        var at = new Vector3(-6, Scene.Camera.transform.position.y, 0);
+        return Object.Instantiate(prefab, at, Quaternion.identity, Scene.TowerParts);
     }
 
     // Scene.cs stages: from 0 {L .35, R .35, Both .1, Unset .2}, from 20 {.3, .3, .3, .1}, from 50 {.2, .2, .5, .1};
