@@ -12,6 +12,6 @@ public partial class AdsManager
         MoPubManager.OnRewardedVideoShownEvent += OnRewardedVideoShown;
         MoPubManager.OnRewardedVideoReceivedRewardEvent += OnRewardedVideoReceivedReward;
 
-        MoPubAndroid.InitializeSdk(BannedAdUnit, mopubLogLevel);
+        MoPubAndroid.InitializeSdk(BannerAdUnit, mopubLogLevel);
     }
 }

@@ -20,7 +20,7 @@ public partial class AdsManager : MonoBehaviour
     [SerializeField] private SkinManager skinManager;
     [SerializeField] private GameObject noAdsButton;
 
-    private string BannedAdUnit { get { return testMode ? testBannerAdUnit : androidBannerAdUnit; } }
+    private string BannerAdUnit { get { return testMode ? testBannerAdUnit : androidBannerAdUnit; } }
     private string InterstitialAdUnit { get { return testMode ? testInterstitialAdUnit : androidInterstitialAdUnit; } }
     private string RewardedAdUnit { get { return testMode ? testRewardedAdUnit : androidRewardedAdUnit; } }
 
@@ -136,7 +136,7 @@ public partial class AdsManager : MonoBehaviour
     {
         if (noAdsEnabled) return;
         
-        MoPubAndroid.CreateBanner(BannedAdUnit, MoPubBase.AdPosition.BottomCenter);
+        MoPubAndroid.CreateBanner(BannerAdUnit, MoPubBase.AdPosition.BottomCenter);
         
         isBannerShown = true;
         RearrangeForBannerAd(true);
@@ -149,10 +149,10 @@ public partial class AdsManager : MonoBehaviour
         if (!isBannerShown) return;
         RearrangeForBannerAd(false);
 
-        MoPubAndroid.ShowBanner(BannedAdUnit, false);
+        MoPubAndroid.ShowBanner(BannerAdUnit, false);
 
         if (destroy)
-            MoPubAndroid.DestroyBanner(BannedAdUnit);
+            MoPubAndroid.DestroyBanner(BannerAdUnit);
 
         isBannerShown = false;
     }
