@@ -75,7 +75,7 @@ public class EffectsManager : MonoBehaviour
         Destroy(particleSystem.gameObject, particleSystem.main.duration);
     }
 
-    public void SpawmScorePlus(Vector3 position, int number)
+    public void SpawnScorePlus(Vector3 position, int number)
     {
         // The number is 1-based: 1 picks scorePlusPrefabs[0], so it must lie between 1 and the
         // array length.

@@ -345,7 +345,7 @@ public class HexagonController : MonoBehaviour
         // A block is worth 2 during slow motion or the perfect state, and 1 otherwise. The same
         // value feeds the floating score text below.
         AddScore((!isInSlowMotion && !IsInPerfectState) ? 1 : 2);
-        effectsManager.SpawmScorePlus(block.transform.position, (!isInSlowMotion && !IsInPerfectState) ? 1 : 2);
+        effectsManager.SpawnScorePlus(block.transform.position, (!isInSlowMotion && !IsInPerfectState) ? 1 : 2);
         Destroy(block.gameObject);
     }
 
@@ -470,12 +470,12 @@ public class HexagonController : MonoBehaviour
         // A portal is worth 5 in the perfect state and 3 otherwise.
         if (IsInPerfectState)
         {
-            effectsManager.SpawmScorePlus(portal.transform.position, 5);
+            effectsManager.SpawnScorePlus(portal.transform.position, 5);
             AddScore(5);
         }
         else
         {
-            effectsManager.SpawmScorePlus(portal.transform.position, 3);
+            effectsManager.SpawnScorePlus(portal.transform.position, 3);
             AddScore(3);
         }
 
