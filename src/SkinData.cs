@@ -126,10 +126,10 @@ public class SkinData
         // A negative count (the default -1) means the skin cannot be unlocked by videos.
         if (numberOfVideoAdsToUnlock < 0)
             return false;
-        var skinName = string.Format(SkinManager.VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
-        var watchedStamps = PlayerPrefs.GetInt(skinName, 0);
+        var videoAdsWatchedKey = string.Format(SkinManager.VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
+        var videoAdsWatched = PlayerPrefs.GetInt(videoAdsWatchedKey, 0);
 
-        if (watchedStamps >= numberOfVideoAdsToUnlock)
+        if (videoAdsWatched >= numberOfVideoAdsToUnlock)
             return true;
         return false;
     }

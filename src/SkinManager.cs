@@ -97,11 +97,11 @@ public class SkinManager : MonoBehaviour
     public void RecordVideoAdWatched(int skinId)
     {
         Debug.Log("SkinManager_RecordVideoAdWatched================");
-        var skinName = string.Format(VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
-        var watchedStamps = PlayerPrefs.GetInt(skinName, 0);
+        var videoAdsWatchedKey = string.Format(VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
+        var videoAdsWatched = PlayerPrefs.GetInt(videoAdsWatchedKey, 0);
         // Counts watched videos per skin; once the required number is reached the skin is unlocked
         // and the popup closed.
-        PlayerPrefs.SetInt(skinName, ++watchedStamps);
+        PlayerPrefs.SetInt(videoAdsWatchedKey, ++videoAdsWatched);
         if (skins[skinId].AllVideoAdsWatched(skinId))
         {
             skins[skinId].CheckUnlocked(skinId);
@@ -116,9 +116,9 @@ public class SkinManager : MonoBehaviour
     {
         Debug.Log("SkinManager_GetRemainingNumberOfAdVideosToUnlock================");
 
-        var skinName = string.Format(VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
+        var videoAdsWatchedKey = string.Format(VIDEO_ADS_WATCHED_FOR_SKIN_FORMAT, skinId);
         // Can go negative once more videos were watched than required.
-        return skins[skinId].numberOfVideoAdsToUnlock - PlayerPrefs.GetInt(skinName, 0);
+        return skins[skinId].numberOfVideoAdsToUnlock - PlayerPrefs.GetInt(videoAdsWatchedKey, 0);
     }
 
     private void OnSkinUnlocked(int skinId)
