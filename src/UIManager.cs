@@ -16,7 +16,7 @@ public class UIManager : MonoBehaviour
 	/// score of 30, this gives 150.
 	/// </summary>
 	private int HighScore => startHighScore + score;
-	float PortalReleaserLocalPosY => Camera.main.GetComponent<Camera>().orthographicSize; 
+	float PortalReleaserLocalPosY => Camera.main.orthographicSize;
 	
 
 
@@ -332,7 +332,7 @@ public class UIManager : MonoBehaviour
             // confirmed, so a record set while signed out is sent at the next sign-in.
             if (PlayerPrefs.GetInt("LeaderboardRecordedScore", 0) < localScore)
             {
-                ReportScore((int)localScore, LEADERBOARD_ID);
+                ReportScore(localScore, LEADERBOARD_ID);
             }
         }
         else
@@ -456,7 +456,7 @@ public class UIManager : MonoBehaviour
         // Score text
         for (int i = 0; i < highScoreTexts.Length; i++)
         {
-            highScoreTexts[i].text = string.Format("{0}", score.ToString());
+            highScoreTexts[i].text = score.ToString();
         }
 	}	
 
