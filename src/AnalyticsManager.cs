@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +43,6 @@ public class AnalyticsManager : MonoBehaviour
 
     void OnRewardedVideoWatched(int skinId)
     {
-        var eventParams = new Dictionary<string, string>();
     }
 
     /// <summary>
@@ -60,8 +58,6 @@ public class AnalyticsManager : MonoBehaviour
         // A TryCount of zero means no attempt has been counted yet.
         if (PlayerPrefs.GetInt("TryCount", Labels.ZeroInt) <= Labels.ZeroInt)
             return;
-
-        var eventParams = new Dictionary<string, string>();
 
         PlayerPrefs.SetInt("TutorialComplete", Labels.OneInt);
     }

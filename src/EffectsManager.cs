@@ -44,8 +44,7 @@ public class EffectsManager : MonoBehaviour
 
     private GameObject GetParticle()
     {
-        GameObject particle = Instantiate(RandomParticlePrefab, transform);
-        return particle;
+        return Instantiate(RandomParticlePrefab, transform);
     }
 
     private void SpawnParticle(Vector3 position, Color col, Color secondCol)

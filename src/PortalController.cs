@@ -77,7 +77,6 @@ public class PortalController : MonoBehaviour
         GetComponent<SpriteRenderer>().DOFade(0, 0.4f).SetEase(Ease.OutCubic).OnComplete(() => Destroy(gameObject));
 
         var particleMat = GetComponentInChildren<ParticleSystemRenderer>().material;
-        var initColor = GetComponentInChildren<ParticleSystemRenderer>().material.GetColor(particleTintColorMatProp);
         DOTween.To(() => particleMat.GetColor(particleTintColorMatProp), t => particleMat.SetColor(particleTintColorMatProp, t), Color.clear, 0.4f).
             SetEase(Ease.OutCubic);
     }
