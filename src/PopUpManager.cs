@@ -229,7 +229,7 @@ public class PopUpManager : MonoBehaviour
         if (skin.conditionText == "Unlock 25 skins")
         {
             skin.conditionText = "解锁25张皮肤";
-                  }
+        }
         if (skin.conditionText == "Destroy 11111 blocks")
         {
             skin.conditionText = "销毁11111个方块";
