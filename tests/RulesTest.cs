@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: unlock conditions, portal timers, difficulty, level length, portal packs, records.</summary>
+/// <summary>The rules play rests on: unlock conditions, portal timers, difficulty, level length, portal packs, records.</summary>
 public class RulesTest : GameTest
 {
     // Skins as Scene.cs sets them up: 0 always open, 1 TimesPlayed >= 20 or 3 videos,

@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2-12, 21 and 28: playing a tower from the menu to game over or level complete.</summary>
-public class PlayJobsTest : GameTest
+/// <summary>Playing a tower from the menu to game over or level complete.</summary>
+public class PlayTest : GameTest
 {
     private Transform Ball => Scene.Hexagon.transform;
     private float CamY => Scene.Camera.transform.position.y;

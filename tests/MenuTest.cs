@@ -22,7 +22,7 @@ public abstract class MenuGameTest : GameTest
     protected SkinData Skin(int id) => Scene.Skins.skins[id];
 }
 
-public class MenuSkinJobsTest : MenuGameTest
+public class MenuSkinTest : MenuGameTest
 {
     [Fact]
     public void SkinsPanel_ShowsCellsAppliesOpenSkinAndOpensLockedPopup()
@@ -141,7 +141,7 @@ public class MenuSkinJobsTest : MenuGameTest
     }
 }
 
-public class MenuButtonJobsTest : MenuGameTest
+public class MenuButtonTest : MenuGameTest
 {
     [Fact]
     public void Settings_FanOutTogglesSavedAndApplied_BackgroundCloses()
@@ -316,7 +316,7 @@ public class MenuButtonJobsTest : MenuGameTest
     }
 }
 
-public class MenuScreenJobsTest : MenuGameTest
+public class MenuScreenTest : MenuGameTest
 {
     [Fact]
     public void Banner_ShrinksCameraRect_PerfectIndicatorFollowsTheView()
@@ -349,7 +349,7 @@ public class MenuScreenJobsTest : MenuGameTest
     }
 }
 
-public class MenuEventInputJobsTest : MenuGameTest
+public class MenuEventInputTest : MenuGameTest
 {
     private class Probe : MonoBehaviour
     {
