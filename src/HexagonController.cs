@@ -371,7 +371,7 @@ public class HexagonController : MonoBehaviour
             // Once the finish part exists, the camera is clamped so its bottom edge never goes
             // below that part's stitch point. Stitch y plus orthographicSize puts the lower screen
             // border exactly there.
-            newPos.y = Mathf.Max(newPos.y, lastPart.StitchPoint.transform.position.y + cam.orthographicSize);
+            newPos.y = Mathf.Max(newPos.y, lastPart.StitchPoint.position.y + cam.orthographicSize);
         }
 
         // The camera closes a fixed fraction of the gap each frame. With 0.5, a 4-unit gap becomes

@@ -56,8 +56,8 @@ public class PerfectIndicator : MonoBehaviour
 
         Vector3 scaledPortalLocPosition = new Vector3(cameraWidth / 2, cam.orthographicSize, rightPart.localPosition.z);
 
-        rightPart.transform.localPosition = scaledPortalLocPosition;
-        leftPart.transform.localPosition = new Vector3(-scaledPortalLocPosition.x, scaledPortalLocPosition.y, scaledPortalLocPosition.z);
+        rightPart.localPosition = scaledPortalLocPosition;
+        leftPart.localPosition = new Vector3(-scaledPortalLocPosition.x, scaledPortalLocPosition.y, scaledPortalLocPosition.z);
 
         // Each side may grow to half of the width not taken by the portal releaser, e.g. (5 - 1) /
         // 2 = 2 units.
@@ -79,12 +79,12 @@ public class PerfectIndicator : MonoBehaviour
             fillTween.Kill(true);
         }
 
-        leftPart.transform.DOKill(true);
-        rightPart.transform.DOKill(true);
+        leftPart.DOKill(true);
+        rightPart.DOKill(true);
 
         // The Y scale is captured once the earlier tweens are completed, not mid-curve, so the
         // vertical curve multiplies a fixed base each frame.
-        float scaleY = leftPart.transform.localScale.y;
+        float scaleY = leftPart.localScale.y;
 
         // Tweens a local from 0 to 1 only as a curve position; both parts read the same curve
         // value so they stay mirrored.
@@ -97,14 +97,14 @@ public class PerfectIndicator : MonoBehaviour
             // The cooldown shrink starts only after a fill that ends while a perfect is active.
             if (isPerfect)
             {
-                leftPart.transform.DOScaleX(0, coolDownDuration).OnComplete(delegate
+                leftPart.DOScaleX(0, coolDownDuration).OnComplete(delegate
                 {
                     // isPerfect is cleared when the left shrink finishes, so a new fill during the
                     // cooldown still counts as perfect.
                     isPerfect = false;
                 }).SetEase(Ease.Linear);
 
-                rightPart.transform.DOScaleX(0, coolDownDuration).SetEase(Ease.Linear);
+                rightPart.DOScaleX(0, coolDownDuration).SetEase(Ease.Linear);
             }
 
         });
