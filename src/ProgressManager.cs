@@ -31,7 +31,7 @@ public class ProgressManager : MonoBehaviour
     private string numberOfDaysPlayedInARowPlayerPref =
         Enum.GetName(typeof(UnlockConditions), UnlockConditions.NumberOfDaysPlayedInARow);
 
-    private string nThDayPlayed = Enum.GetName(typeof(UnlockConditions), UnlockConditions.N_thDayPlayed);
+    private string nThDayPlayedPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.N_thDayPlayed);
 
     private void Awake()
     {
@@ -73,7 +73,7 @@ public class ProgressManager : MonoBehaviour
             // in one day count once.
             if (diff.TotalHours >= 24)
             {
-                PlayerPrefs.SetInt(nThDayPlayed, PlayerPrefs.GetInt(nThDayPlayed, 1) + 1);
+                PlayerPrefs.SetInt(nThDayPlayedPlayerPref, PlayerPrefs.GetInt(nThDayPlayedPlayerPref, 1) + 1);
                 PlayerPrefs.SetString("LastDayPlayed", now.ToString());
             }
         }
